@@ -1,0 +1,308 @@
+namespace MnistNet {
+using System;
+/// <summary>
+/// Elements are stored depth-fastest at index (Width*y + x)*Depth + d. For example, width 28, depth
+/// 1, point (3,2,0) gives index 59. Height never enters the index.
+/// </summary>
+public sealed class Tensor
+{
+public void Initialize() { }
+public Tensor(
+int w, int h, int d)
+ { Initialize();__Width = w;__Height = h;__Depth = d;
+weights = new System.Single[w*h*d];
+ }
+public float Get(
+int x, int y, int d)
+{
+return weights[(__Width * y + x) * __Depth + d];
+
+}
+public void Set(
+int x, int y, int d, 
+float 
+v)
+{
+weights[(__Width * y + x) * __Depth + d] = v;
+
+}
+internal int __Width;
+internal int __Height;
+internal int __Depth;
+internal float[] weights;
+public int Width
+{
+get { return __Width; }
+}
+public int Height
+{
+get { return __Height; }
+}
+public int Depth
+{
+get { return __Depth; }
+}
+protected internal Tensor() { Initialize(); }
+}
+}
+namespace MnistNet {
+using System;
+public class ConvParams
+{
+public Tensor input;
+public int Pad;
+public Tensor[] Filters;
+public Tensor Biases;
+public void Initialize() { }
+public ConvParams(
+Tensor _input, 
+int _Pad, 
+Tensor[]
+ _Filters, 
+Tensor 
+_Biases)
+ { Initialize();input = _input;
+Pad = _Pad;
+Filters = _Filters;
+Biases = _Biases;
+ }
+protected internal ConvParams() { Initialize(); }
+}
+}
+namespace MnistNet {
+using System;
+public class ConvWorker
+{
+public ConvParams parameters;
+public int OutputWidth;
+public int OutputHeight;
+public Tensor tempOutput;
+public int inputWidth;
+public int inputHeight;
+public int xy_stride;
+public void Initialize() { }
+/// <summary>
+/// Computes one output channel, writing only depth slice depthIndex of tempOutput, so the parallel
+/// calls never write the same element. Input positions outside the bounds contribute nothing, which
+/// acts as zero padding. The filter depth must not exceed the input depth.
+/// </summary>
+public void ComputeFilterOutput(
+int depthIndex)
+{
+int depth = depthIndex;
+int __for1low = 0;
+int __for1up = this.OutputHeight-1;
+for(int y = __for1low; y <= __for1up;++y)
+{
+// (-Pad | 0) equals -Pad.
+int yOrigin = (-this.parameters.Pad | 0) + this.xy_stride * y;
+Tensor thisFilter = this.parameters.Filters[depth];
+int __for2low = 0;
+int __for2up = this.OutputWidth-1;
+for(int x = __for2low; x <= __for2up;++x)
+{
+int xOrigin = (-this.parameters.Pad | 0) + this.xy_stride * x;
+double a0 = 0.0;
+int __for3low = 0;
+int __for3up = thisFilter.__Height-1;
+for(int fy = __for3low; fy <= __for3up;++fy)
+{
+int yy = yOrigin + fy;
+int __for4low = 0;
+int __for4up = thisFilter.__Width-1;
+for(int fx = __for4low; fx <= __for4up;++fx)
+{
+int xx = xOrigin + fx;
+if (yy >= 0 && yy < this.inputHeight && xx >= 0 && xx < this.inputWidth)
+{int __for5low = 0;
+int __for5up = thisFilter.__Depth-1;
+for(int fd = __for5low; fd <= __for5up;++fd)
+{
+a0 +=
+ thisFilter.weights[(thisFilter.__Width * fy + fx) * thisFilter.__Depth + fd] * 
+this.parameters.input.weights[(this.inputWidth * yy + xx) * this.parameters.input.__Depth + fd];}
+}
+}
+}
+a0 = a0 + this.parameters.Biases.weights[depth];
+this.tempOutput.Set(x, y, depth, Convert.ToSingle(a0));
+}
+}
+}
+public ConvWorker() { Initialize(); }
+}
+}
+namespace MnistNet {
+using System;
+using System.Collections.Concurrent;
+using PABCSystem;
+public static class Layers
+{
+public static Tensor ReLU(
+Tensor 
+input)
+{
+Tensor res = new Tensor( input.__Width, input.__Height, input.__Depth);
+int __for1low = 0;
+int __for1up = input.weights.Length-1;
+for(int i = __for1low; i <= __for1up;++i)
+{
+float x = 
+input.weights[i];
+res.weights[i] = x > 0f ? x : 0f;
+}
+return res;
+}
+public static Tensor Conv(
+Tensor 
+input, Tensor Biases, 
+Tensor[] 
+Filters, int Pad, int Stride, int FilterHeight, int FilterWidth)
+{
+ConvParams I = new ConvParams( input,Pad,Filters,Biases);
+ConvWorker Body_Context = new ConvWorker();
+Body_Context.parameters = I;
+// Output size = (W + 2*Pad - F)/Stride + 1, rounded by Convert.ToInt32 to the nearest integer with
+// ties to even. For example, 28 + 4 - 5 = 27, plus 1 gives 28. W = 5, F = 2, Stride 2 gives 2.5,
+// which rounds to 2.
+Body_Context.OutputWidth = Convert.ToInt32((
+ I.input.__Width + Body_Context.parameters.Pad * 2 - FilterWidth) * 1.0 / Stride + 1);
+Body_Context.OutputHeight = Convert.ToInt32((
+ I.input.__Height + Body_Context.parameters.Pad * 2 - FilterHeight) * 1.0 / Stride + 1);
+int outputDepth = Body_Context.parameters.Filters.Length;
+Body_Context.tempOutput = new Tensor( Body_Context.OutputWidth | 0,Body_Context.OutputHeight | 0,outputDepth | 0);
+Body_Context.inputWidth = Body_Context.parameters.input.__Width | 0;
+Body_Context.inputHeight = Body_Context.parameters.input.__Height | 0;
+Body_Context.xy_stride = Stride | 0;
+// Output channels run in parallel. tempOutput is complete when Parallel.For returns.
+System.Threading.Tasks.Parallel.For(0,outputDepth, new Action<int>(Body_Context.ComputeFilterOutput));
+return Body_Context.tempOutput;
+}
+public static Tensor Pool(
+Tensor 
+input, 
+int 
+KernelWidth, int KernelHeight, 
+int 
+Stride, 
+int 
+Pad)
+{
+int outputWidth = Convert.ToInt32((
+ input.__Width + Pad * 2 - KernelWidth) * 1.0 / Stride + 1);
+int outputHeight = Convert.ToInt32((
+ input.__Height + Pad * 2 - KernelHeight) * 1.0 / Stride + 1);
+int outputDepth = input.Depth;
+Tensor tempOutput = new Tensor( outputWidth,outputHeight,outputDepth);
+int __for1low = 0;
+int __for1up = outputDepth-1;
+for(int depth = __for1low; depth <= __for1up;++depth)
+{
+int __for2low = 0;
+int __for2up = outputWidth-1;
+for(int x = __for2low; x <= __for2up;++x)
+{
+int xOrigin = -Pad;
+xOrigin = xOrigin + Stride * x;
+int __for3low = 0;
+int __for3up = outputHeight-1;
+for(int y = __for3low; y <= __for3up;++y)
+{
+int yOrigin = -Pad;
+yOrigin = yOrigin + Stride * y;
+// A window lying entirely in the padding keeps this starting value of -99999.
+float maxValue = -99999;
+int __for4low = 0;
+int __for4up = KernelWidth-1;
+for(int fx = __for4low; fx <= __for4up;++fx)
+{
+int __for5low = 0;
+int __for5up = KernelHeight-1;
+for(int fy = __for5low; fy <= __for5up;++fy)
+{
+int yy = yOrigin + fy;
+int xx = xOrigin + fx;
+if (yy >= 0 && yy < input.__Height && xx >= 0 && xx < input.__Width)
+{
+float v = 
+input.Get(xx, yy, depth);
+if (v > maxValue) maxValue = v;
+}
+}
+}
+tempOutput.Set(x, y, depth, maxValue);
+}
+}
+}
+return tempOutput;
+}
+public static Tensor FullyConn(
+Tensor 
+input, Tensor Biases, 
+Tensor[] 
+Filters)
+{
+int outputDepth = Filters.Length;
+Tensor tempOutput = new Tensor( 1,1,outputDepth);
+var neurons = input.weights;
+// Dot product over the flat input. Each filter must hold at least l weights, and its layout must
+// match the input's.
+int l = input.Depth * input.Height * input.Width;
+int __for1low = 0;
+int __for1up = outputDepth-1;
+for(int depth = __for1low; depth <= __for1up;++depth)
+{
+double v = 0.0;
+var weights = Filters[depth].weights;
+int __for2low = 0;
+int __for2up = l-1;
+for(int i = __for2low; i <= __for2up;++i)
+{
+v = v + neurons[i] * weights[i];
+}
+v = v + Biases.weights[depth];
+tempOutput.weights[depth] = 
+Convert.ToSingle(v); }
+return tempOutput;
+}
+public static Tensor SoftMax(
+Tensor 
+input)
+{
+int l = input.Depth * input.Height * input.Width;
+Tensor tempOutput = new Tensor( 1,1,l);
+var neurons = input.weights;
+// Subtracting the maximum keeps exp from overflowing. For example, [1,2,3] gives exp of -2, -1 and
+// 0, which sum to 1.503, so the outputs are 0.090, 0.245 and 0.665. Reading weights[0] requires a
+// non-empty input.
+float m = input.weights[0];
+int __for1low = 1;
+int __for1up = neurons.Length - 1;
+for(int i = __for1low; i <= __for1up;++i)
+{
+if (neurons[i] > m) m = 
+neurons[i];
+}
+var logits = new float[l];
+double sum = 0.0;
+int __for2low = 0;
+int __for2up = l-1;
+for(int i = __for2low; i <= __for2up;++i)
+{
+float c = 
+Convert.ToSingle(Math.Exp(neurons[i] - m));
+sum = sum + c;
+logits[i] = c;
+}
+int __for3low = 0;
+int __for3up = l-1;
+for(int i = __for3low; i <= __for3up;++i)
+{
+logits[i] = 
+logits[i] / Convert.ToSingle(sum);
+tempOutput.weights[i] = 
+logits[i]; }
+return tempOutput;
+}
+}
+}

@@ -1,0 +1,555 @@
+namespace PABCSystem {
+using System;
+/// <summary>
+/// Console reader with one character of lookahead: state 1 means peekedSymbol holds a character
+/// already read from the console but not yet consumed.
+/// </summary>
+public class IOStandardSystem : IOSystem
+{
+internal int state;
+internal int peekedSymbol;
+public void ResetState() { state = (int) 0; }
+public IOStandardSystem() { ResetState(); }
+/// <summary>
+/// Repeated calls return the same buffered character without reading further; only the first call
+/// after a consume reads from the console.
+/// </summary>
+public virtual int peek()
+{
+if (!PABCSystem_implementation______.PABCSystem_implementation______.console_alloc) PABCSystem_implementation______.PABCSystem_implementation______.AllocConsole();
+if (state == 1) return peekedSymbol;
+state = (int) 1;
+peekedSymbol = Console.Read();
+return peekedSymbol;
+
+}
+public virtual char read_symbol()
+{
+if (!PABCSystem_implementation______.PABCSystem_implementation______.console_alloc) PABCSystem_implementation______.PABCSystem_implementation______.AllocConsole();
+char result;
+// A buffered character is handed out first, and the buffer is marked empty (state 0, peekedSymbol
+// -1).
+if (state == 1)
+{
+state = (int) 0;
+result = (char)peekedSymbol;
+peekedSymbol = (int) -1;
+}
+else result = (char)Console.Read();
+return result;
+
+}
+public virtual void read(ref int x)
+{
+x = (int)Convert.ToInt32(PABCSystem_implementation______.PABCSystem_implementation______.read_lexem());
+}
+public virtual void read(ref double x)
+{
+// Floating-point reads pass the nfi format provider, unlike the integer reads, which use the
+// default culture.
+x = (double)Convert.ToDouble(PABCSystem_implementation______.PABCSystem_implementation______.read_lexem(),PABCSystem_implementation______.PABCSystem_implementation______.nfi);
+}
+public virtual void read(ref char x)
+{
+x = (char)(PABCSystem.CurrentIOSystem.read_symbol());
+}
+public virtual void read(ref string x)
+{
+if (PABCSystem_implementation______.PABCSystem_implementation______.IsWDE())
+{
+System.Text.StringBuilder b = new System.Text.StringBuilder();
+char c = (char)(read_symbol());
+if (c != '\r' && c != '\n') b.Append(c);
+while (true)
+{
+if (c == '\r' || c == '\n')
+{
+break;
+}
+c = (char)(read_symbol());
+b.Append(c);
+c = (char)(peek());
+}
+x = (string)b.ToString();
+}
+else
+{
+// This branch only peeks at the line terminator and never consumes it, so a following readln still
+// sees it.
+System.Text.StringBuilder b = new System.Text.StringBuilder();
+char c = (char)(peek());
+while (true)
+{
+if (c == '\r' || c == '\n')
+{
+break;
+}
+c = (char)(read_symbol());
+if (c != '\r' && c != '\n') b.Append(c);
+c = (char)(peek());
+}
+x = (string)b.ToString();
+}
+
+
+}
+public virtual void read(ref byte x)
+{
+x = (byte)Convert.ToByte(PABCSystem_implementation______.PABCSystem_implementation______.read_lexem());
+}
+public virtual void read(ref sbyte x)
+{
+x = (sbyte)Convert.ToSByte(PABCSystem_implementation______.PABCSystem_implementation______.read_lexem());
+}
+public virtual void read(ref short x)
+{
+x = (short)Convert.ToInt16(PABCSystem_implementation______.PABCSystem_implementation______.read_lexem());
+}
+public virtual void read(ref ushort x)
+{
+x = (ushort)Convert.ToUInt16(PABCSystem_implementation______.PABCSystem_implementation______.read_lexem());
+}
+public virtual void read(ref uint x)
+{
+x = (uint)Convert.ToUInt32(PABCSystem_implementation______.PABCSystem_implementation______.read_lexem());
+}
+public virtual void read(ref long x)
+{
+x = (long)Convert.ToInt64(PABCSystem_implementation______.PABCSystem_implementation______.read_lexem());
+}
+public virtual void read(ref ulong x)
+{
+x = (ulong)Convert.ToUInt64(PABCSystem_implementation______.PABCSystem_implementation______.read_lexem());
+}
+public virtual void read(ref float x)
+{
+x = (float)Convert.ToSingle(PABCSystem_implementation______.PABCSystem_implementation______.read_lexem(),PABCSystem_implementation______.PABCSystem_implementation______.nfi);
+}
+public virtual void read(ref bool x)
+{
+// Lower-casing accepts any letter case of "true" or "false"; any other lexeme throws
+// FormatException.
+string result = (string)PABCSystem_implementation______.PABCSystem_implementation______.read_lexem().ToLower();
+if (result == "true") x = true;
+else if (result == "false") x = false;
+else throw new System.FormatException("Входная строка имела неверный формат");
+
+}
+public virtual void readln()
+{
+while (true)
+{
+char c = (char)(PABCSystem.CurrentIOSystem.read_symbol());
+// Stopping on Char.MaxValue as well as '\n' keeps this loop from spinning forever once input has
+// ended.
+if (c == '\n' || c == System.Char.MaxValue) 
+{
+break;
+}
+}
+}
+public virtual void write(object obj)
+{
+if (!PABCSystem_implementation______.PABCSystem_implementation______.console_alloc) PABCSystem_implementation______.PABCSystem_implementation______.AllocConsole();
+Console.Write(PABCSystem_implementation______.PABCSystem_implementation______.StructuredObjectToString(obj,0));
+
+}
+public virtual unsafe void write(void* p)
+{
+write(PABCSystem.PointerToString(p));
+}
+public virtual void writeln()
+{
+if (!PABCSystem_implementation______.PABCSystem_implementation______.console_alloc) PABCSystem_implementation______.PABCSystem_implementation______.AllocConsole();
+Console.WriteLine();
+System.Diagnostics.Debug.WriteLine("");
+
+}
+}
+}
+namespace PABCSystem {
+using System;
+public sealed class Text
+{
+internal System.IO.StreamWriter writer;
+internal System.IO.StreamReader reader;
+internal System.IO.FileInfo fileInfo;
+public void Initialize() { }
+public Text() { Initialize(); }
+}
+}
+namespace PABCSystem {
+using System;
+/// <summary>
+/// Set stored in a Hashtable whose keys and values are the elements themselves. A set either has a
+/// len, which clips string elements, or low/upper bounds, which filter by range.
+/// </summary>
+public sealed class TypedSet : System.Collections.IEnumerable
+{
+internal System.Collections.Hashtable elements;
+internal int len;
+internal object low_bound;
+internal object upper_bound;
+public void Initialize() { }
+public bool Contains(
+object elem)
+{
+bool result;
+// Enum values are looked up as they are. Other values go through convert_elem first, and a char
+// also matches a string key with the same text.
+if (elem.GetType().IsEnum) {
+result = elements[elem] != null;
+}
+else
+{
+elem = PABCSystem_implementation______.PABCSystem_implementation______.convert_elem(elem);
+result = elements.ContainsKey(elem);
+if (!result && elem is char) result = elements.ContainsKey(System.Convert.ToString(elem));
+}
+return result;
+
+}
+public TypedSet() { Initialize(); elements=new System.Collections.Hashtable(); }
+public TypedSet(int len) { Initialize(); elements=new System.Collections.Hashtable(); this.len = len; }
+public TypedSet(object low_bound, object upper_bound) { Initialize(); elements=new System.Collections.Hashtable(); this.low_bound = low_bound; this.upper_bound = upper_bound;}
+/// <summary>
+/// Expects at least 32 bytes, which give 256 bits, read most significant bit first. Bit 7 of
+/// vals[i] is element i*8. For example, vals[1] = 0x81 adds 8 and 15.
+/// </summary>
+public TypedSet(
+byte[] vals)
+ { Initialize(); elements=new System.Collections.Hashtable();
+for (int i = (int) 0;i <= (int) (int) 31;i++)
+{
+if ((vals[i] & 128) == 128) elements.Add(Convert.ToInt32(i*8), Convert.ToInt32(i*8));
+if ((vals[i] & 64) == 64) elements.Add(Convert.ToInt32(i*8 + 1), Convert.ToInt32(i*8 + 1));
+if ((vals[i] & 32) == 32) elements.Add(Convert.ToInt32(i*8 + 2), Convert.ToInt32(i*8 + 2));
+if ((vals[i] & 16) == 16) elements.Add(Convert.ToInt32(i*8 + 3), Convert.ToInt32(i*8 + 3));
+if ((vals[i] & 8) == 8) elements.Add(Convert.ToInt32(i*8 + 4), Convert.ToInt32(i*8 + 4));
+if ((vals[i] & 4) == 4) elements.Add(Convert.ToInt32(i*8 + 5), Convert.ToInt32(i*8 + 5));
+if ((vals[i] & 2) == 2) elements.Add(Convert.ToInt32(i*8 + 6), Convert.ToInt32(i*8 + 6));
+if ((vals[i] & 1) == 1) elements.Add(Convert.ToInt32(i*8 + 7), Convert.ToInt32(i*8 + 7));
+
+} }
+/// <summary>
+/// Replaces every key with its string form cut to len characters. If two keys truncate to the same
+/// string, for example "abc" and "abd" with len 2, Hashtable.Add throws ArgumentException.
+/// </summary>
+public void Clip(
+int len)
+{
+System.Collections.Hashtable nht = new System.Collections.Hashtable();
+object o;
+foreach (object key in elements.Keys)
+{
+o = key;
+string s = System.Convert.ToString(o);
+if (s.Length > len)
+{
+string ss = s.Substring(0,len);
+nht.Add(ss,ss);
+}
+else
+nht.Add(s,s);
+}
+elements = nht;
+}
+/// <summary>
+/// Returns true when either bound is null or elem is not IComparable. Otherwise the bounds are
+/// converted to elem's own type before comparing. Enums compare by their Int32 value, and any other
+/// type counts as in range.
+/// </summary>
+public bool IsInDiapason(
+object elem)
+{
+bool result;
+if (low_bound != null && upper_bound != null && elem is System.IComparable)
+{
+switch (Type.GetTypeCode(elem.GetType()))
+{
+case TypeCode.Char:
+{
+if ((elem as IComparable).CompareTo(Convert.ToChar(low_bound)) >= 0 && (elem as IComparable).CompareTo(Convert.ToChar(upper_bound)) <= 0) result = true;
+else result = false;
+break;
+
+}
+case TypeCode.Int32:
+{
+if (!(elem is int)) elem = System.Convert.ToInt32(elem);
+if ((elem as IComparable).CompareTo(Convert.ToInt32(low_bound)) >= 0 && (elem as IComparable).CompareTo(Convert.ToInt32(upper_bound)) <= 0) result = true;
+else result = false;
+break;
+
+}
+case TypeCode.Byte:
+{
+if ((elem as IComparable).CompareTo(Convert.ToByte(low_bound)) >= 0 && (elem as IComparable).CompareTo(Convert.ToByte(upper_bound)) <= 0) result = true;
+else result = false;
+break;
+
+}
+case TypeCode.SByte:
+{
+if ((elem as IComparable).CompareTo(Convert.ToSByte(low_bound)) >= 0 && (elem as IComparable).CompareTo(Convert.ToSByte(upper_bound)) <= 0) result = true;
+else result = false;
+break;
+
+}
+case TypeCode.Int16:
+{
+if ((elem as IComparable).CompareTo(Convert.ToInt16(low_bound)) >= 0 && (elem as IComparable).CompareTo(Convert.ToInt16(upper_bound)) <= 0) result = true;
+else result = false;
+break;
+
+}
+case TypeCode.UInt16:
+{
+if ((elem as IComparable).CompareTo(Convert.ToUInt16(low_bound)) >= 0 && (elem as IComparable).CompareTo(Convert.ToUInt16(upper_bound)) <= 0) result = true;
+else result = false;
+break;
+
+}
+case TypeCode.UInt32:
+{
+if ((elem as IComparable).CompareTo(Convert.ToUInt32(low_bound)) >= 0 && (elem as IComparable).CompareTo(Convert.ToUInt32(upper_bound)) <= 0) result = true;
+else result = false;
+break;
+
+}
+case TypeCode.Int64:
+{
+if ((elem as IComparable).CompareTo(Convert.ToInt64(low_bound)) >= 0 && (elem as IComparable).CompareTo(Convert.ToInt64(upper_bound)) <= 0) result = true;
+else result = false;
+break;
+
+}
+case TypeCode.UInt64:
+{
+if ((elem as IComparable).CompareTo(Convert.ToUInt64(low_bound)) >= 0 && (elem as IComparable).CompareTo(Convert.ToUInt64(upper_bound)) <= 0) result = true;
+else result = false;
+break;
+
+}
+default:
+{
+if (elem.GetType().IsEnum) 
+{
+if (Convert.ToInt32(elem).CompareTo(Convert.ToInt32(low_bound)) >= 0 &&
+Convert.ToInt32(elem).CompareTo(Convert.ToInt32(upper_bound)) <= 0) result = true;
+else result = false;
+}
+else result = true;
+break;
+
+}
+}
+}
+else result = true;
+return result;
+
+}
+/// <summary>
+/// A positive len takes priority, and string clipping is done instead of range filtering.
+/// Otherwise, out-of-range elements are dropped, and kept ones are normalised through convert_elem
+/// when a lower bound exists.
+/// </summary>
+public void Clip()
+{
+if (this.len > 0) this.Clip(this.len);
+else
+{
+System.Collections.Hashtable nht = new System.Collections.Hashtable();
+object o;
+foreach (object key in elements.Keys)
+{
+o = key;
+if (this.IsInDiapason(o))
+{
+if (low_bound != null)
+{
+object nvv = PABCSystem_implementation______.PABCSystem_implementation______.convert_elem(o);
+nht.Add(nvv,nvv);
+}
+else nht.Add(o,o);
+}
+}
+elements = nht;
+}
+}
+[System.Diagnostics.DebuggerStepThrough]
+public void AssignSetFrom(
+TypedSet 
+s)
+{
+// The source table is cloned, so later changes to s do not reach this set. The copy is then
+// clipped by this set's own len and bounds.
+elements = s.elements.Clone() as System.Collections.Hashtable;
+Clip();
+}
+public TypedSet(
+TypedSet 
+initValue)
+ { Initialize(); elements=new System.Collections.Hashtable();AssignSetFrom(initValue);
+// len is copied only after AssignSetFrom, so the clip inside it runs with len 0 and no bounds, and
+// every element is kept untruncated.
+len = initValue.len;
+ }
+/// <summary>
+/// The bounds are assigned before AssignSetFrom, so the copied elements are already filtered by
+/// them.
+/// </summary>
+public TypedSet(
+object low_bound, object upper_bound, TypedSet 
+initValue)
+ { Initialize(); elements=new System.Collections.Hashtable();this.low_bound = low_bound; this.upper_bound = upper_bound;AssignSetFrom(initValue);
+ }
+public System.Collections.IEnumerator GetEnumerator()
+{
+return elements.Keys.GetEnumerator();
+}
+/// <summary>
+/// Produces "[...]", and an empty set gives "[]". Comparable elements of the first type seen are
+/// sorted and placed last. Non-comparable elements and elements of other types come first, in
+/// Hashtable enumeration order.
+/// </summary>
+public override string ToString()
+{
+bool first = true;
+string res = "";
+System.Collections.IEnumerator enm = this.GetEnumerator();
+System.Collections.ArrayList keys = new System.Collections.ArrayList();
+Type t = null;
+bool f0 = false;
+if (enm.MoveNext()) 
+{
+if (!(enm.Current is IComparable)) 
+{
+res = Convert.ToString("") + Convert.ToString(PABCSystem_implementation______.PABCSystem_implementation______.FormatStr(enm.Current)) + Convert.ToString("");
+f0 = true;
+}
+else 
+{
+ keys.Add(enm.Current);t = enm.Current.GetType();
+}
+}
+while (enm.MoveNext()) 
+{
+if (!(enm.Current is IComparable)) 
+{
+string prefix = "";
+if (f0) prefix = res + ",";
+else
+prefix = "";
+res = prefix + Convert.ToString(PABCSystem_implementation______.PABCSystem_implementation______.FormatStr(enm.Current));
+f0 = true;
+}
+else 
+{
+bool typeChanged = false;
+if (t != null) typeChanged = first &	t != enm.Current.GetType(); else typeChanged = false;
+if (typeChanged) 
+{
+string prefix = "";
+if (f0) prefix = res + ","; else
+prefix = "";
+res = prefix + Convert.ToString(PABCSystem_implementation______.PABCSystem_implementation______.FormatStr(enm.Current));
+f0 = true;
+}
+else 
+{
+t = enm.Current.GetType();keys.Add(enm.Current);
+}
+}
+}
+if (keys.Count >0)
+{
+keys.Sort();
+// When nothing has been written yet, the first sorted key starts the text without a leading comma,
+// and the loop starts at index 1.
+int __for1low = 1; if (!f0)
+{res = Convert.ToString("") + Convert.ToString(PABCSystem_implementation______.PABCSystem_implementation______.FormatStr(keys[0])) + Convert.ToString("");}
+else __for1low = 0;
+int __for1up = keys.Count - 1;
+for(int i = __for1low; i <= __for1up;++i)
+{
+res = res + "," + Convert.ToString(PABCSystem_implementation______.PABCSystem_implementation______.FormatStr(keys[i]));
+}
+}
+res = Convert.ToString("[" + res) + Convert.ToString("]");
+return res;
+
+}
+}
+}
+namespace PABCSystem {
+using System;
+public class AbstractBinaryFile
+{
+internal System.IO.FileInfo fileInfo;
+internal System.IO.FileStream fileStream;
+internal System.IO.BinaryReader reader;
+internal System.IO.BinaryWriter writer;
+public void Initialize() { }
+public AbstractBinaryFile() { Initialize(); }
+}
+}
+namespace PABCSystem {
+using System;
+/// <summary>
+/// Each record is ElementSize bytes: the runtime size of ElementType plus offs extra bytes. For
+/// example, size 4 with offs 2 gives 6.
+/// </summary>
+public sealed class TypedFile : AbstractBinaryFile
+{
+public System.Type ElementType;
+internal long ElementSize;
+internal int[] offsets;
+internal int offset;
+public void Initialize3() { }
+public TypedFile(
+System.Type
+ ElementType, int offs, params int[] 
+offsets)
+ { Initialize3();this.ElementType = ElementType;
+ElementSize = PABCSystem.RunTimeSizeOf(ElementType);
+this.offsets = offsets;
+if (offs != 0)
+{
+ElementSize = ElementSize + offs;
+offset = offs;
+}
+ }
+public TypedFile(
+System.Type
+ ElementType)
+ { Initialize3();this.ElementType = ElementType;
+ElementSize = PABCSystem.RunTimeSizeOf(ElementType);
+ }
+protected internal TypedFile() { Initialize3(); }
+public override string ToString()
+{
+string res = "";
+{
+res = PABCSystem.Format("file of {0}",ElementType);
+}
+return res;
+}
+}
+}
+namespace PABCSystem {
+using System;
+public sealed class BinaryFile : AbstractBinaryFile
+{
+public void Initialize2() { }
+public BinaryFile() { Initialize2(); }
+public override string ToString()
+{
+string res = "";
+{
+res = "file";
+}
+return res;
+}
+}
+}
