@@ -42,6 +42,41 @@ public int Depth
 {
 get { return __Depth; }
 }
+/// <summary>
+/// A Width×Height×1 tensor of the bitmap's grey levels, 0 for black to 1 for white.
+/// </summary>
+public static Tensor FromGrayScaleBMP(
+System.Drawing.Bitmap bmp)
+{
+Tensor res = new Tensor( bmp.Width, bmp.Height, 1);
+for(int y = 0; y <= bmp.Height-1;++y)
+for(int x = 0; x <= bmp.Width-1;++x)
+res.Set(x, y, 0, bmp.GetPixel(x, y).GetBrightness());
+return res;
+}
+/// <summary>
+/// One Width×Height grey bitmap per depth slice, scaled from the whole tensor's minimum..maximum
+/// to 0..255; a flat tensor gives black.
+/// </summary>
+public System.Drawing.Bitmap[] ToBitmaps()
+{
+float min = weights[0];
+float max = weights[0];
+foreach (float v in weights) { if (v < min) min = v; if (v > max) max = v; }
+float scale = max > min ? 255f / (max - min) : 0f;
+System.Drawing.Bitmap[] res = new System.Drawing.Bitmap[__Depth];
+for(int d = 0; d <= __Depth-1;++d)
+{
+res[d] = new System.Drawing.Bitmap(__Width, __Height);
+for(int y = 0; y <= __Height-1;++y)
+for(int x = 0; x <= __Width-1;++x)
+{
+int g = Convert.ToInt32((Get(x, y, d) - min) * scale);
+res[d].SetPixel(x, y, System.Drawing.Color.FromArgb(g, g, g));
+}
+}
+return res;
+}
 protected internal Tensor() { Initialize(); }
 }
 }
@@ -303,6 +338,18 @@ logits[i] / Convert.ToSingle(sum);
 tempOutput.weights[i] = 
 logits[i]; }
 return tempOutput;
+}
+}
+}
+namespace PABCExtensions_implementation______ {
+using System;
+public static class PABCExtensions_implementation______
+{
+/// <summary>
+/// Starts this unit; it has nothing of its own to set up.
+/// </summary>
+public static void aw()
+{
 }
 }
 }

@@ -390,10 +390,10 @@ namespace MnistNet
 		// вспомогательный метод - получениепредсказания
 		internal int GetPrediction(Tensor input)
 		{
-			float m = input.__W[0];
+			float m = input.weights[0];
 			int i = 0;
-			for (int I = 1; I <= input.__W.Length - 1; I++)
-			if (input.__W[I] > m) {m = input.__W[I]; i = I;}
+			for (int I = 1; I <= input.weights.Length - 1; I++)
+			if (input.weights[I] > m) {m = input.weights[I]; i = I;}
 			return i;
 		}
 		
@@ -687,7 +687,7 @@ namespace MnistNet
 		{
 			MainForm x = this;
 			// The drawing is scaled from 256×256 to the 28×28 input size the weights expect.
-			Bitmap ClearBmp = new Bitmap(MainDrawingBox.BMP, 28, 28);
+			Bitmap ClearBmp = new Bitmap(MainDrawingBox.bitmap, 28, 28);
 			Tensor Input = Tensor.FromGrayScaleBMP(ClearBmp);
 			// This is a 5×5 kernel over one input channel. The argument values 2 and 1 keep the
 			// output at 28×28, which the 28-pixel display boxes rely on.

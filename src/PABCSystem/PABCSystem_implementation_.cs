@@ -553,3 +553,95 @@ return res;
 }
 }
 }
+namespace PABCSystem_implementation______ {
+using System;
+using PABCSystem;
+/// <summary>
+/// Start and end of the runtime, and the helpers that console input and output and the typed sets
+/// call.
+/// </summary>
+public static class PABCSystem_implementation______
+{
+public static bool console_alloc;
+public static System.Globalization.NumberFormatInfo nfi;
+[System.Runtime.InteropServices.DllImport("kernel32.dll", EntryPoint = "AllocConsole")]
+internal static extern bool kernel32_AllocConsole();
+/// <summary>
+/// Starts the runtime with the configuration that Program has put into __CONFIG__.
+/// </summary>
+public static void au()
+{
+PABCSystem.CurrentIOSystem = new IOStandardSystem();
+nfi = new System.Globalization.NumberFormatInfo();
+nfi.NumberDecimalSeparator = ".";
+System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo((string)PABCSystem.__CONFIG__["full_locale"]);
+}
+public static void av()
+{
+Console.Out.Flush();
+}
+/// <summary>
+/// Only a program without a console of its own on Windows needs one allocated; elsewhere the
+/// console is already there.
+/// </summary>
+public static void AllocConsole()
+{
+console_alloc = true;
+if (!PABCSystem.IsConsoleApplication && Environment.OSVersion.Platform == PlatformID.Win32NT) kernel32_AllocConsole();
+}
+/// <summary>
+/// Skips white space, then reads up to the next white space or the end of input.
+/// </summary>
+public static string read_lexem()
+{
+IOSystem io = PABCSystem.CurrentIOSystem;
+while (io.peek() != -1 && char.IsWhiteSpace((char)io.peek())) io.read_symbol();
+System.Text.StringBuilder b = new System.Text.StringBuilder();
+while (io.peek() != -1 && !char.IsWhiteSpace((char)io.peek())) b.Append(io.read_symbol());
+return b.ToString();
+}
+/// <summary>
+/// The web environment is marked by a "WDE" entry in the configuration.
+/// </summary>
+public static bool IsWDE()
+{
+return PABCSystem.__CONFIG__.ContainsKey("WDE");
+}
+/// <summary>
+/// The text that write prints: nil for null, a set by its own ToString, an array or collection as
+/// [a,b,c], a real with nfi.
+/// </summary>
+public static string StructuredObjectToString(
+object o, int level)
+{
+if (o == null) return "nil";
+if (o is TypedSet) return o.ToString();
+if (o is System.Collections.ICollection)
+{
+System.Collections.Generic.List<string> items = new System.Collections.Generic.List<string>();
+foreach (object e in (System.Collections.ICollection)o) items.Add(StructuredObjectToString(e, level + 1));
+return "[" + string.Join(",", items) + "]";
+}
+if (o is double || o is float) return ((IFormattable)o).ToString(null, nfi);
+return o.ToString();
+}
+/// <summary>
+/// An element's text inside a set's printout: a char or string in apostrophes.
+/// </summary>
+public static string FormatStr(
+object o)
+{
+if (o is char || o is string) return "'" + o + "'";
+return StructuredObjectToString(o, 0);
+}
+/// <summary>
+/// Any integer type becomes Int32, the type that the set constructors store.
+/// </summary>
+public static object convert_elem(
+object o)
+{
+if (o is byte || o is sbyte || o is short || o is ushort || o is uint || o is long || o is ulong) return Convert.ToInt32(o);
+return o;
+}
+}
+}
