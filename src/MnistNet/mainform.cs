@@ -315,8 +315,9 @@ namespace MnistNet
 			Controls.Add(PredictionLabel);
 			PredictionPanel = new Panel { Top = 204, Left = 750, Width = 96, Height = 96, BackColor = Color.White, BorderStyle = BorderStyle.FixedSingle };
 			// The predicted digit is drawn as text. The Segoe Script font falls back to a default
-			// if it is not installed.
-			PredictionResult = new Label { Font = new Font("Segoe Script", 50), TextAlign = ContentAlignment.MiddleCenter,
+			// if it is not installed; at 40 pt the fallback's line still fits the 72-pixel client
+			// area, where a taller line would leave the label blank.
+			PredictionResult = new Label { Font = new Font("Segoe Script", 40), TextAlign = ContentAlignment.MiddleCenter,
 				Top = 10, Left = 10, Width = 76, Height = 76, BackColor = Color.Gray, BorderStyle = BorderStyle.Fixed3D };
 			PredictionPanel.Controls.Add(PredictionResult);
 			Controls.Add(PredictionPanel);
