@@ -608,14 +608,13 @@ public static bool IsWDE()
 return PABCSystem.__CONFIG__.ContainsKey("WDE");
 }
 /// <summary>
-/// The text that write prints: nil for null, a set by its own ToString, an array or collection as
-/// [a,b,c], a real with nfi.
+/// The text that write prints: nil for null, an array or collection as [a,b,c], a real with nfi,
+/// anything else (a set too, which is no collection) by its own ToString.
 /// </summary>
 public static string StructuredObjectToString(
 object o, int level)
 {
 if (o == null) return "nil";
-if (o is TypedSet) return o.ToString();
 if (o is System.Collections.ICollection)
 {
 System.Collections.Generic.List<string> items = new System.Collections.Generic.List<string>();
