@@ -85,7 +85,6 @@ def pool(x):
 
 
 def pool_back(dout, x, out):
-    n, h, w, c = x.shape
     up = lambda a: a.repeat(2, 1).repeat(2, 2)
     return (x == up(out)) * up(dout)
 

@@ -1,5 +1,4 @@
 namespace PABCSystem {
-using System;
 /// <summary>
 /// The console input that the runtime reads through: one character of lookahead (peek, -1 at the
 /// end of input) and the next character (read_symbol).
