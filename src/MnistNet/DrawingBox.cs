@@ -41,6 +41,7 @@ System.Drawing.Graphics g = System.Drawing.Graphics.FromImage((sender as System.
 // The 22×22 disk has its top-left corner at the previous mouse point, so strokes sit down-right of
 // the cursor and lag one move behind.
 g.FillEllipse(System.Drawing.Brushes.White, lastX, lastY, 22, 22);
+g.Dispose();
 lastX = E.X;
 lastY = E.Y;
 (sender as System.Windows.Forms.PictureBox).Invalidate();

@@ -197,12 +197,12 @@ Filters, int Pad, int Stride, int FilterHeight, int FilterWidth)
 ConvParams I = new ConvParams( input,Pad,Filters,Biases);
 ConvWorker Body_Context = new ConvWorker();
 Body_Context.parameters = I;
-// Output size = (W + 2*Pad - F)/Stride + 1, rounded by Convert.ToInt32 to the nearest integer with
-// ties to even. For example, 28 + 4 - 5 = 27, plus 1 gives 28. W = 5, F = 2, Stride 2 gives 2.5,
-// which rounds to 2.
-Body_Context.OutputWidth = Convert.ToInt32((
+// Output size = (W + 2*Pad - F)/Stride + 1, rounded down, so that every window lies inside the
+// padded input. For example, 28 + 4 - 5 = 27, plus 1 gives 28. W = 5, F = 2, Stride 2 gives 2.5,
+// which rounds down to 2.
+Body_Context.OutputWidth = (int)Math.Floor((
  I.input.__Width + Body_Context.parameters.Pad * 2 - FilterWidth) * 1.0 / Stride + 1);
-Body_Context.OutputHeight = Convert.ToInt32((
+Body_Context.OutputHeight = (int)Math.Floor((
  I.input.__Height + Body_Context.parameters.Pad * 2 - FilterHeight) * 1.0 / Stride + 1);
 int outputDepth = Body_Context.parameters.Filters.Length;
 Body_Context.tempOutput = new Tensor( Body_Context.OutputWidth | 0,Body_Context.OutputHeight | 0,outputDepth | 0);
@@ -223,9 +223,9 @@ Stride,
 int 
 Pad)
 {
-int outputWidth = Convert.ToInt32((
+int outputWidth = (int)Math.Floor((
  input.__Width + Pad * 2 - KernelWidth) * 1.0 / Stride + 1);
-int outputHeight = Convert.ToInt32((
+int outputHeight = (int)Math.Floor((
  input.__Height + Pad * 2 - KernelHeight) * 1.0 / Stride + 1);
 int outputDepth = input.Depth;
 Tensor tempOutput = new Tensor( outputWidth,outputHeight,outputDepth);

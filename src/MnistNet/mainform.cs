@@ -334,9 +334,12 @@ namespace MnistNet
 			MemoryStream Result = new MemoryStream(45096);
 			GZipStream Decompressor = new GZipStream(Input, CompressionMode.Decompress);
 			byte[] Data = new byte[45096];
-			Decompressor.Read(Data, 0, Data.Length);
+			// A read may return fewer bytes than asked for, so it is repeated until the buffer is full.
+			int Count = 0, Last;
+			while (Count < Data.Length && (Last = Decompressor.Read(Data, Count, Data.Length - Count)) > 0) Count += Last;
 			Result.Write(Data, 0, Data.Length);
 			Data = null;
+			Decompressor.Dispose();
 			Decompressor = null;
 			// The stream is rewound, so the loaders start reading from the first weight.
 			Result.Position = 0;
@@ -354,6 +357,7 @@ namespace MnistNet
 				var TempGraphics = Graphics.FromImage(Result[I]);
 				// Only pixel (0,0) is read, so this helper is meant for sources of size 1×1.
 				TempGraphics.Clear(Images[I].GetPixel(0, 0));
+				TempGraphics.Dispose();
 				TempGraphics = null;
 			}
 			return Result;
