@@ -59,7 +59,7 @@ if (PABCSystem_implementation______.PABCSystem_implementation______.IsWDE())
 {
 System.Text.StringBuilder b = new System.Text.StringBuilder();
 char c = (char)(read_symbol());
-if (c != '\r' && c != '\n') b.Append(c);
+if (c != '\r' && c != '\n') { b.Append(c); c = (char)(peek()); }
 while (true)
 {
 if (c == '\r' || c == '\n')
@@ -232,8 +232,8 @@ if ((vals[i] & 1) == 1) elements.Add(Convert.ToInt32(i*8 + 7), Convert.ToInt32(i
 
 } }
 /// <summary>
-/// Replaces every key with its string form cut to len characters. If two keys truncate to the same
-/// string, for example "abc" and "abd" with len 2, Hashtable.Add throws ArgumentException.
+/// Replaces every key with its string form cut to len characters. Keys that truncate to the same
+/// string, for example "abc" and "abd" with len 2, become one element.
 /// </summary>
 public void Clip(
 int len)
@@ -247,10 +247,10 @@ string s = System.Convert.ToString(o);
 if (s.Length > len)
 {
 string ss = s.Substring(0,len);
-nht.Add(ss,ss);
+nht[ss] = ss;
 }
 else
-nht.Add(s,s);
+nht[s] = s;
 }
 elements = nht;
 }

@@ -34,6 +34,17 @@ namespace MnistNet.Tests
 			Assert.True(b);
 			Assert.Equal("hello", s);
 			Assert.Throws<FormatException>(() => io.read(ref b));
+
+			// Hosted in the editor, a one-character line stops at its line end too.
+			PABCSystem.PABCSystem.__CONFIG__["WDE"] = true;
+			try
+			{
+				Console.SetIn(new StringReader("x\nnext\n"));
+				io.ResetState();
+				io.read(ref s);
+			}
+			finally { PABCSystem.PABCSystem.__CONFIG__.Remove("WDE"); }
+			Assert.Equal("x", s);
 		}
 
 		[Fact]
@@ -65,6 +76,7 @@ namespace MnistNet.Tests
 
 			var strings = new TypedSet(2);
 			strings.elements.Add("abc", "abc");
+			strings.elements.Add("abd", "abd");
 			strings.elements.Add("a", "a");
 			Assert.True(strings.Contains('a'));
 			strings.Clip();
