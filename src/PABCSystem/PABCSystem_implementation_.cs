@@ -62,7 +62,7 @@ char c = (char)(read_symbol());
 if (c != '\r' && c != '\n') { b.Append(c); c = (char)(peek()); }
 while (true)
 {
-if (c == '\r' || c == '\n')
+if (c == '\r' || c == '\n' || c == System.Char.MaxValue)
 {
 break;
 }
@@ -80,7 +80,7 @@ System.Text.StringBuilder b = new System.Text.StringBuilder();
 char c = (char)(peek());
 while (true)
 {
-if (c == '\r' || c == '\n')
+if (c == '\r' || c == '\n' || c == System.Char.MaxValue)
 {
 break;
 }

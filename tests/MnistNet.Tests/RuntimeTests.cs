@@ -45,6 +45,12 @@ namespace MnistNet.Tests
 			}
 			finally { PABCSystem.PABCSystem.__CONFIG__.Remove("WDE"); }
 			Assert.Equal("x", s);
+
+			// The last line of the input may have no line end.
+			Console.SetIn(new StringReader("last"));
+			io.ResetState();
+			Assert.True(System.Threading.Tasks.Task.Run(() => io.read(ref s)).Wait(5000));
+			Assert.Equal("last", s);
 		}
 
 		[Fact]
