@@ -348,7 +348,7 @@ public static class PABCExtensions_implementation______
 /// <summary>
 /// Starts this unit; it has nothing of its own to set up.
 /// </summary>
-public static void aw()
+public static void Initialization()
 {
 }
 }

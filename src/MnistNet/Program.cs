@@ -16,7 +16,7 @@ namespace MnistNet
 			InitializeRuntime();
 			EmptyStub();
 			RunMainForm();
-			PABCSystem_implementation______.PABCSystem_implementation______.av();
+			PABCSystem_implementation______.PABCSystem_implementation______.Finalization();
 		}
 		
 		public static void RunMainForm()
@@ -36,8 +36,8 @@ namespace MnistNet
 				PABCSystem.PABCSystem.IsConsoleApplication = false;
 				PABCSystem.PABCSystem.__CONFIG__.Add("locale","ru");
 				PABCSystem.PABCSystem.__CONFIG__.Add("full_locale","ru-RU");
-				PABCSystem_implementation______.PABCSystem_implementation______.au();
-				PABCExtensions_implementation______.PABCExtensions_implementation______.aw();
+				PABCSystem_implementation______.PABCSystem_implementation______.Initialization();
+				PABCExtensions_implementation______.PABCExtensions_implementation______.Initialization();
 			}
 		}
 		

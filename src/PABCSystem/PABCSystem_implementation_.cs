@@ -569,14 +569,14 @@ internal static extern bool kernel32_AllocConsole();
 /// <summary>
 /// Starts the runtime with the configuration that Program has put into __CONFIG__.
 /// </summary>
-public static void au()
+public static void Initialization()
 {
 PABCSystem.CurrentIOSystem = new IOStandardSystem();
 nfi = new System.Globalization.NumberFormatInfo();
 nfi.NumberDecimalSeparator = ".";
 System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo((string)PABCSystem.__CONFIG__["full_locale"]);
 }
-public static void av()
+public static void Finalization()
 {
 Console.Out.Flush();
 }
