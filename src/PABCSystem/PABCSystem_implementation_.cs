@@ -8,7 +8,7 @@ public class IOStandardSystem : IOSystem
 {
 internal int state;
 internal int peekedSymbol;
-public void ResetState() { state = (int) 0; }
+public void ResetState() { state = 0; }
 public IOStandardSystem() { ResetState(); }
 /// <summary>
 /// Repeated calls return the same buffered character without reading further; only the first call
@@ -18,7 +18,7 @@ public virtual int peek()
 {
 if (!PABCSystem_implementation______.PABCSystem_implementation______.console_alloc) PABCSystem_implementation______.PABCSystem_implementation______.AllocConsole();
 if (state == 1) return peekedSymbol;
-state = (int) 1;
+state = 1;
 peekedSymbol = Console.Read();
 return peekedSymbol;
 
@@ -31,9 +31,9 @@ char result;
 // -1).
 if (state == 1)
 {
-state = (int) 0;
+state = 0;
 result = (char)peekedSymbol;
-peekedSymbol = (int) -1;
+peekedSymbol = -1;
 }
 else result = (char)Console.Read();
 return result;
@@ -41,24 +41,24 @@ return result;
 }
 public virtual void read(ref int x)
 {
-x = (int)Convert.ToInt32(PABCSystem_implementation______.PABCSystem_implementation______.read_lexem());
+x = Convert.ToInt32(PABCSystem_implementation______.PABCSystem_implementation______.read_lexem());
 }
 public virtual void read(ref double x)
 {
 // Floating-point reads pass the nfi format provider, unlike the integer reads, which use the
 // default culture.
-x = (double)Convert.ToDouble(PABCSystem_implementation______.PABCSystem_implementation______.read_lexem(),PABCSystem_implementation______.PABCSystem_implementation______.nfi);
+x = Convert.ToDouble(PABCSystem_implementation______.PABCSystem_implementation______.read_lexem(),PABCSystem_implementation______.PABCSystem_implementation______.nfi);
 }
 public virtual void read(ref char x)
 {
-x = (char)(PABCSystem.CurrentIOSystem.read_symbol());
+x = PABCSystem.CurrentIOSystem.read_symbol();
 }
 public virtual void read(ref string x)
 {
 if (PABCSystem_implementation______.PABCSystem_implementation______.IsWDE())
 {
 System.Text.StringBuilder b = new System.Text.StringBuilder();
-char c = (char)(read_symbol());
+char c = read_symbol();
 if (c != '\r' && c != '\n') { b.Append(c); c = (char)(peek()); }
 while (true)
 {
@@ -66,11 +66,11 @@ if (c == '\r' || c == '\n' || c == System.Char.MaxValue)
 {
 break;
 }
-c = (char)(read_symbol());
+c = read_symbol();
 b.Append(c);
 c = (char)(peek());
 }
-x = (string)b.ToString();
+x = b.ToString();
 }
 else
 {
@@ -84,52 +84,52 @@ if (c == '\r' || c == '\n' || c == System.Char.MaxValue)
 {
 break;
 }
-c = (char)(read_symbol());
+c = read_symbol();
 if (c != '\r' && c != '\n') b.Append(c);
 c = (char)(peek());
 }
-x = (string)b.ToString();
+x = b.ToString();
 }
 
 
 }
 public virtual void read(ref byte x)
 {
-x = (byte)Convert.ToByte(PABCSystem_implementation______.PABCSystem_implementation______.read_lexem());
+x = Convert.ToByte(PABCSystem_implementation______.PABCSystem_implementation______.read_lexem());
 }
 public virtual void read(ref sbyte x)
 {
-x = (sbyte)Convert.ToSByte(PABCSystem_implementation______.PABCSystem_implementation______.read_lexem());
+x = Convert.ToSByte(PABCSystem_implementation______.PABCSystem_implementation______.read_lexem());
 }
 public virtual void read(ref short x)
 {
-x = (short)Convert.ToInt16(PABCSystem_implementation______.PABCSystem_implementation______.read_lexem());
+x = Convert.ToInt16(PABCSystem_implementation______.PABCSystem_implementation______.read_lexem());
 }
 public virtual void read(ref ushort x)
 {
-x = (ushort)Convert.ToUInt16(PABCSystem_implementation______.PABCSystem_implementation______.read_lexem());
+x = Convert.ToUInt16(PABCSystem_implementation______.PABCSystem_implementation______.read_lexem());
 }
 public virtual void read(ref uint x)
 {
-x = (uint)Convert.ToUInt32(PABCSystem_implementation______.PABCSystem_implementation______.read_lexem());
+x = Convert.ToUInt32(PABCSystem_implementation______.PABCSystem_implementation______.read_lexem());
 }
 public virtual void read(ref long x)
 {
-x = (long)Convert.ToInt64(PABCSystem_implementation______.PABCSystem_implementation______.read_lexem());
+x = Convert.ToInt64(PABCSystem_implementation______.PABCSystem_implementation______.read_lexem());
 }
 public virtual void read(ref ulong x)
 {
-x = (ulong)Convert.ToUInt64(PABCSystem_implementation______.PABCSystem_implementation______.read_lexem());
+x = Convert.ToUInt64(PABCSystem_implementation______.PABCSystem_implementation______.read_lexem());
 }
 public virtual void read(ref float x)
 {
-x = (float)Convert.ToSingle(PABCSystem_implementation______.PABCSystem_implementation______.read_lexem(),PABCSystem_implementation______.PABCSystem_implementation______.nfi);
+x = Convert.ToSingle(PABCSystem_implementation______.PABCSystem_implementation______.read_lexem(),PABCSystem_implementation______.PABCSystem_implementation______.nfi);
 }
 public virtual void read(ref bool x)
 {
 // Lower-casing accepts any letter case of "true" or "false"; any other lexeme throws
 // FormatException.
-string result = (string)PABCSystem_implementation______.PABCSystem_implementation______.read_lexem().ToLower();
+string result = PABCSystem_implementation______.PABCSystem_implementation______.read_lexem().ToLower();
 if (result == "true") x = true;
 else if (result == "false") x = false;
 else throw new System.FormatException("Входная строка имела неверный формат");
@@ -139,7 +139,7 @@ public virtual void readln()
 {
 while (true)
 {
-char c = (char)(PABCSystem.CurrentIOSystem.read_symbol());
+char c = PABCSystem.CurrentIOSystem.read_symbol();
 // Stopping on Char.MaxValue as well as '\n' keeps this loop from spinning forever once input has
 // ended.
 if (c == '\n' || c == System.Char.MaxValue) 
@@ -219,16 +219,16 @@ public TypedSet(object low_bound, object upper_bound) { Initialize(); elements=n
 public TypedSet(
 byte[] vals)
  { Initialize(); elements=new System.Collections.Hashtable();
-for (int i = (int) 0;i <= (int) (int) 31;i++)
+for (int i = 0;i <= 31;i++)
 {
-if ((vals[i] & 128) == 128) elements.Add(Convert.ToInt32(i*8), Convert.ToInt32(i*8));
-if ((vals[i] & 64) == 64) elements.Add(Convert.ToInt32(i*8 + 1), Convert.ToInt32(i*8 + 1));
-if ((vals[i] & 32) == 32) elements.Add(Convert.ToInt32(i*8 + 2), Convert.ToInt32(i*8 + 2));
-if ((vals[i] & 16) == 16) elements.Add(Convert.ToInt32(i*8 + 3), Convert.ToInt32(i*8 + 3));
-if ((vals[i] & 8) == 8) elements.Add(Convert.ToInt32(i*8 + 4), Convert.ToInt32(i*8 + 4));
-if ((vals[i] & 4) == 4) elements.Add(Convert.ToInt32(i*8 + 5), Convert.ToInt32(i*8 + 5));
-if ((vals[i] & 2) == 2) elements.Add(Convert.ToInt32(i*8 + 6), Convert.ToInt32(i*8 + 6));
-if ((vals[i] & 1) == 1) elements.Add(Convert.ToInt32(i*8 + 7), Convert.ToInt32(i*8 + 7));
+if ((vals[i] & 128) == 128) elements.Add(i*8, i*8);
+if ((vals[i] & 64) == 64) elements.Add(i*8 + 1, i*8 + 1);
+if ((vals[i] & 32) == 32) elements.Add(i*8 + 2, i*8 + 2);
+if ((vals[i] & 16) == 16) elements.Add(i*8 + 3, i*8 + 3);
+if ((vals[i] & 8) == 8) elements.Add(i*8 + 4, i*8 + 4);
+if ((vals[i] & 4) == 4) elements.Add(i*8 + 5, i*8 + 5);
+if ((vals[i] & 2) == 2) elements.Add(i*8 + 6, i*8 + 6);
+if ((vals[i] & 1) == 1) elements.Add(i*8 + 7, i*8 + 7);
 
 } }
 /// <summary>
@@ -425,7 +425,7 @@ if (enm.MoveNext())
 {
 if (!(enm.Current is IComparable)) 
 {
-res = Convert.ToString("") + Convert.ToString(PABCSystem_implementation______.PABCSystem_implementation______.FormatStr(enm.Current)) + Convert.ToString("");
+res = PABCSystem_implementation______.PABCSystem_implementation______.FormatStr(enm.Current);
 f0 = true;
 }
 else 
@@ -441,7 +441,7 @@ string prefix = "";
 if (f0) prefix = res + ",";
 else
 prefix = "";
-res = prefix + Convert.ToString(PABCSystem_implementation______.PABCSystem_implementation______.FormatStr(enm.Current));
+res = prefix + PABCSystem_implementation______.PABCSystem_implementation______.FormatStr(enm.Current);
 f0 = true;
 }
 else 
@@ -453,7 +453,7 @@ if (typeChanged)
 string prefix = "";
 if (f0) prefix = res + ","; else
 prefix = "";
-res = prefix + Convert.ToString(PABCSystem_implementation______.PABCSystem_implementation______.FormatStr(enm.Current));
+res = prefix + PABCSystem_implementation______.PABCSystem_implementation______.FormatStr(enm.Current);
 f0 = true;
 }
 else 
@@ -468,15 +468,15 @@ keys.Sort();
 // When nothing has been written yet, the first sorted key starts the text without a leading comma,
 // and the loop starts at index 1.
 int __for1low = 1; if (!f0)
-{res = Convert.ToString("") + Convert.ToString(PABCSystem_implementation______.PABCSystem_implementation______.FormatStr(keys[0])) + Convert.ToString("");}
+{res = PABCSystem_implementation______.PABCSystem_implementation______.FormatStr(keys[0]);}
 else __for1low = 0;
 int __for1up = keys.Count - 1;
 for(int i = __for1low; i <= __for1up;++i)
 {
-res = res + "," + Convert.ToString(PABCSystem_implementation______.PABCSystem_implementation______.FormatStr(keys[i]));
+res = res + "," + PABCSystem_implementation______.PABCSystem_implementation______.FormatStr(keys[i]);
 }
 }
-res = Convert.ToString("[" + res) + Convert.ToString("]");
+res = "[" + res + "]";
 return res;
 
 }
