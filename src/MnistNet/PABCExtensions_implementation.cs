@@ -129,14 +129,13 @@ int __for1low = 0;
 int __for1up = this.OutputHeight-1;
 for(int y = __for1low; y <= __for1up;++y)
 {
-// (-Pad | 0) equals -Pad.
-int yOrigin = (-this.parameters.Pad | 0) + this.xy_stride * y;
+int yOrigin = -this.parameters.Pad + this.xy_stride * y;
 Tensor thisFilter = this.parameters.Filters[depth];
 int __for2low = 0;
 int __for2up = this.OutputWidth-1;
 for(int x = __for2low; x <= __for2up;++x)
 {
-int xOrigin = (-this.parameters.Pad | 0) + this.xy_stride * x;
+int xOrigin = -this.parameters.Pad + this.xy_stride * x;
 double a0 = 0.0;
 int __for3low = 0;
 int __for3up = thisFilter.__Height-1;
@@ -205,10 +204,10 @@ Body_Context.OutputWidth = (int)Math.Floor((
 Body_Context.OutputHeight = (int)Math.Floor((
  I.input.__Height + Body_Context.parameters.Pad * 2 - FilterHeight) * 1.0 / Stride + 1);
 int outputDepth = Body_Context.parameters.Filters.Length;
-Body_Context.tempOutput = new Tensor( Body_Context.OutputWidth | 0,Body_Context.OutputHeight | 0,outputDepth | 0);
-Body_Context.inputWidth = Body_Context.parameters.input.__Width | 0;
-Body_Context.inputHeight = Body_Context.parameters.input.__Height | 0;
-Body_Context.xy_stride = Stride | 0;
+Body_Context.tempOutput = new Tensor( Body_Context.OutputWidth,Body_Context.OutputHeight,outputDepth);
+Body_Context.inputWidth = Body_Context.parameters.input.__Width;
+Body_Context.inputHeight = Body_Context.parameters.input.__Height;
+Body_Context.xy_stride = Stride;
 // Output channels run in parallel. tempOutput is complete when Parallel.For returns.
 System.Threading.Tasks.Parallel.For(0,outputDepth, new Action<int>(Body_Context.ComputeFilterOutput));
 return Body_Context.tempOutput;
