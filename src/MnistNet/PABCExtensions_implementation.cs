@@ -117,40 +117,29 @@ public int inputHeight;
 public int xy_stride;
 public void Initialize() { }
 /// <summary>
-/// Computes one output channel, writing only depth slice depthIndex of tempOutput, so the parallel
+/// Computes one output channel, writing only depth slice depth of tempOutput, so the parallel
 /// calls never write the same element. Input positions outside the bounds contribute nothing, which
 /// acts as zero padding. The filter depth must not exceed the input depth.
 /// </summary>
 public void ComputeFilterOutput(
-int depthIndex)
+int depth)
 {
-int depth = depthIndex;
-int __for1low = 0;
-int __for1up = this.OutputHeight-1;
-for(int y = __for1low; y <= __for1up;++y)
+for(int y = 0; y <= this.OutputHeight-1;++y)
 {
 int yOrigin = -this.parameters.Pad + this.xy_stride * y;
 Tensor thisFilter = this.parameters.Filters[depth];
-int __for2low = 0;
-int __for2up = this.OutputWidth-1;
-for(int x = __for2low; x <= __for2up;++x)
+for(int x = 0; x <= this.OutputWidth-1;++x)
 {
 int xOrigin = -this.parameters.Pad + this.xy_stride * x;
 double a0 = 0.0;
-int __for3low = 0;
-int __for3up = thisFilter.__Height-1;
-for(int fy = __for3low; fy <= __for3up;++fy)
+for(int fy = 0; fy <= thisFilter.__Height-1;++fy)
 {
 int yy = yOrigin + fy;
-int __for4low = 0;
-int __for4up = thisFilter.__Width-1;
-for(int fx = __for4low; fx <= __for4up;++fx)
+for(int fx = 0; fx <= thisFilter.__Width-1;++fx)
 {
 int xx = xOrigin + fx;
 if (yy >= 0 && yy < this.inputHeight && xx >= 0 && xx < this.inputWidth)
-{int __for5low = 0;
-int __for5up = thisFilter.__Depth-1;
-for(int fd = __for5low; fd <= __for5up;++fd)
+{for(int fd = 0; fd <= thisFilter.__Depth-1;++fd)
 {
 a0 +=
  thisFilter.weights[(thisFilter.__Width * fy + fx) * thisFilter.__Depth + fd] * 
@@ -177,9 +166,7 @@ Tensor
 input)
 {
 Tensor res = new Tensor( input.__Width, input.__Height, input.__Depth);
-int __for1low = 0;
-int __for1up = input.weights.Length-1;
-for(int i = __for1low; i <= __for1up;++i)
+for(int i = 0; i <= input.weights.Length-1;++i)
 {
 float x = 
 input.weights[i];
@@ -228,31 +215,19 @@ int outputHeight = (int)Math.Floor((
  input.__Height + Pad * 2 - KernelHeight) * 1.0 / Stride + 1);
 int outputDepth = input.Depth;
 Tensor tempOutput = new Tensor( outputWidth,outputHeight,outputDepth);
-int __for1low = 0;
-int __for1up = outputDepth-1;
-for(int depth = __for1low; depth <= __for1up;++depth)
+for(int depth = 0; depth <= outputDepth-1;++depth)
 {
-int __for2low = 0;
-int __for2up = outputWidth-1;
-for(int x = __for2low; x <= __for2up;++x)
+for(int x = 0; x <= outputWidth-1;++x)
 {
-int xOrigin = -Pad;
-xOrigin = xOrigin + Stride * x;
-int __for3low = 0;
-int __for3up = outputHeight-1;
-for(int y = __for3low; y <= __for3up;++y)
+int xOrigin = -Pad + Stride * x;
+for(int y = 0; y <= outputHeight-1;++y)
 {
-int yOrigin = -Pad;
-yOrigin = yOrigin + Stride * y;
+int yOrigin = -Pad + Stride * y;
 // A window lying entirely in the padding keeps this starting value of -99999.
 float maxValue = -99999;
-int __for4low = 0;
-int __for4up = KernelWidth-1;
-for(int fx = __for4low; fx <= __for4up;++fx)
+for(int fx = 0; fx <= KernelWidth-1;++fx)
 {
-int __for5low = 0;
-int __for5up = KernelHeight-1;
-for(int fy = __for5low; fy <= __for5up;++fy)
+for(int fy = 0; fy <= KernelHeight-1;++fy)
 {
 int yy = yOrigin + fy;
 int xx = xOrigin + fx;
@@ -282,15 +257,11 @@ var neurons = input.weights;
 // Dot product over the flat input. Each filter must hold at least l weights, and its layout must
 // match the input's.
 int l = input.Depth * input.Height * input.Width;
-int __for1low = 0;
-int __for1up = outputDepth-1;
-for(int depth = __for1low; depth <= __for1up;++depth)
+for(int depth = 0; depth <= outputDepth-1;++depth)
 {
 double v = 0.0;
 var weights = Filters[depth].weights;
-int __for2low = 0;
-int __for2up = l-1;
-for(int i = __for2low; i <= __for2up;++i)
+for(int i = 0; i <= l-1;++i)
 {
 v = v + neurons[i] * weights[i];
 }
@@ -310,27 +281,21 @@ var neurons = input.weights;
 // 0, which sum to 1.503, so the outputs are 0.090, 0.245 and 0.665. Reading weights[0] requires a
 // non-empty input.
 float m = input.weights[0];
-int __for1low = 1;
-int __for1up = neurons.Length - 1;
-for(int i = __for1low; i <= __for1up;++i)
+for(int i = 1; i <= neurons.Length - 1;++i)
 {
 if (neurons[i] > m) m = 
 neurons[i];
 }
 var logits = new float[l];
 double sum = 0.0;
-int __for2low = 0;
-int __for2up = l-1;
-for(int i = __for2low; i <= __for2up;++i)
+for(int i = 0; i <= l-1;++i)
 {
 float c = 
 Convert.ToSingle(Math.Exp(neurons[i] - m));
 sum = sum + c;
 logits[i] = c;
 }
-int __for3low = 0;
-int __for3up = l-1;
-for(int i = __for3low; i <= __for3up;++i)
+for(int i = 0; i <= l-1;++i)
 {
 logits[i] = 
 logits[i] / Convert.ToSingle(sum);

@@ -467,11 +467,10 @@ if (keys.Count >0)
 keys.Sort();
 // When nothing has been written yet, the first sorted key starts the text without a leading comma,
 // and the loop starts at index 1.
-int __for1low = 1; if (!f0)
+int start = 1; if (!f0)
 {res = PABCSystem_implementation______.PABCSystem_implementation______.FormatStr(keys[0]);}
-else __for1low = 0;
-int __for1up = keys.Count - 1;
-for(int i = __for1low; i <= __for1up;++i)
+else start = 0;
+for(int i = start; i <= keys.Count - 1;++i)
 {
 res = res + "," + PABCSystem_implementation______.PABCSystem_implementation______.FormatStr(keys[i]);
 }
