@@ -690,34 +690,33 @@ namespace MnistNet
 		/// </summary>
 		internal void Recognize(System.Object sender, EventArgs E)
 		{
-			MainForm x = this;
 			// The drawing is scaled from 256×256 to the 28×28 input size the weights expect.
 			Bitmap ClearBmp = new Bitmap(MainDrawingBox.bitmap, 28, 28);
 			Tensor Input = Tensor.FromGrayScaleBMP(ClearBmp);
 			// This is a 5×5 kernel over one input channel. The argument values 2 and 1 keep the
 			// output at 28×28, which the 28-pixel display boxes rely on.
 			Tensor C1 = Layers.Conv(Input, Conv1Biases, Conv1Filters, 2, 1, 5, 5);
-			x.SetConv1Maps(C1.ToBitmaps());
+			SetConv1Maps(C1.ToBitmaps());
 			Tensor R1 = Layers.ReLU(C1);
-			x.SetReLU1Maps(R1.ToBitmaps());
+			SetReLU1Maps(R1.ToBitmaps());
 			// 2×2 pooling with step 2 halves each side: 28 → 14.
 			Tensor P1 = Layers.Pool(R1, 2, 2, 2, 0);
-			x.SetPool1Maps(P1.ToBitmaps());
+			SetPool1Maps(P1.ToBitmaps());
 			Tensor C2 = Layers.Conv(P1, Conv2Biases, Conv2Filters, 2, 1, 5, 5);
-			x.SetConv2Maps(C2.ToBitmaps());
+			SetConv2Maps(C2.ToBitmaps());
 			Tensor R2 = Layers.ReLU(C2);
-			x.SetReLU2Maps(R2.ToBitmaps());
+			SetReLU2Maps(R2.ToBitmaps());
 			// 14 → 7. The result must total exactly 784 values to match the FC1 filters.
 			Tensor P2 = Layers.Pool(R2, 2, 2, 2, 0);
-			x.SetPool2Maps(P2.ToBitmaps());
+			SetPool2Maps(P2.ToBitmaps());
 			Tensor F1 = Layers.FullyConn(P2, FC1Biases, FC1Filters);
 			// FC1 and SoftMax produce one value per class, so the bitmaps are enlarged to fill the
 			// 7×7 boxes.
 			Bitmap[] F1Maps = ResizeImages(7, 7, F1.ToBitmaps());
-			x.SetFC1Maps(F1Maps);
+			SetFC1Maps(F1Maps);
 			Tensor S1 = Layers.SoftMax(F1);
 			Bitmap[] S1Maps = ResizeImages(7, 7, S1.ToBitmaps());
-			x.SetSM1Maps(S1Maps);
+			SetSM1Maps(S1Maps);
 			// The prediction is read from the softmax output. The largest logit gives the same
 			// index, since softmax keeps the order of its inputs.
 			PredictionResult.Text = GetPrediction(S1).ToString();
