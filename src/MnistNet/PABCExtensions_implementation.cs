@@ -180,16 +180,16 @@ input, Tensor Biases,
 Tensor[] 
 Filters, int Pad, int Stride, int FilterHeight, int FilterWidth)
 {
-ConvParams I = new ConvParams( input,Pad,Filters,Biases);
+ConvParams parameters = new ConvParams( input,Pad,Filters,Biases);
 ConvWorker Body_Context = new ConvWorker();
-Body_Context.parameters = I;
+Body_Context.parameters = parameters;
 // Output size = (W + 2*Pad - F)/Stride + 1, rounded down, so that every window lies inside the
 // padded input. For example, 28 + 4 - 5 = 27, plus 1 gives 28. W = 5, F = 2, Stride 2 gives 2.5,
 // which rounds down to 2.
 Body_Context.OutputWidth = (int)Math.Floor((
- I.input.__Width + Body_Context.parameters.Pad * 2 - FilterWidth) * 1.0 / Stride + 1);
+ parameters.input.__Width + Body_Context.parameters.Pad * 2 - FilterWidth) * 1.0 / Stride + 1);
 Body_Context.OutputHeight = (int)Math.Floor((
- I.input.__Height + Body_Context.parameters.Pad * 2 - FilterHeight) * 1.0 / Stride + 1);
+ parameters.input.__Height + Body_Context.parameters.Pad * 2 - FilterHeight) * 1.0 / Stride + 1);
 int outputDepth = Body_Context.parameters.Filters.Length;
 Body_Context.tempOutput = new Tensor( Body_Context.OutputWidth,Body_Context.OutputHeight,outputDepth);
 Body_Context.inputWidth = Body_Context.parameters.input.__Width;
