@@ -239,11 +239,9 @@ public void Clip(
 int len)
 {
 System.Collections.Hashtable nht = new System.Collections.Hashtable();
-object o;
 foreach (object key in elements.Keys)
 {
-o = key;
-string s = System.Convert.ToString(o);
+string s = System.Convert.ToString(key);
 if (s.Length > len)
 {
 string ss = s.Substring(0,len);
@@ -360,18 +358,16 @@ if (this.len > 0) this.Clip(this.len);
 else
 {
 System.Collections.Hashtable nht = new System.Collections.Hashtable();
-object o;
 foreach (object key in elements.Keys)
 {
-o = key;
-if (this.IsInDiapason(o))
+if (this.IsInDiapason(key))
 {
 if (low_bound != null)
 {
-object nvv = PABCSystem_implementation______.PABCSystem_implementation______.convert_elem(o);
-nht.Add(nvv,nvv);
+object converted = PABCSystem_implementation______.PABCSystem_implementation______.convert_elem(key);
+nht.Add(converted,converted);
 }
-else nht.Add(o,o);
+else nht.Add(key,key);
 }
 }
 elements = nht;
@@ -528,11 +524,7 @@ ElementSize = PABCSystem.RunTimeSizeOf(ElementType);
 protected internal TypedFile() { Initialize3(); }
 public override string ToString()
 {
-string res = "";
-{
-res = PABCSystem.Format("file of {0}",ElementType);
-}
-return res;
+return PABCSystem.Format("file of {0}",ElementType);
 }
 }
 }
@@ -544,11 +536,7 @@ public void Initialize2() { }
 public BinaryFile() { Initialize2(); }
 public override string ToString()
 {
-string res = "";
-{
-res = "file";
-}
-return res;
+return "file";
 }
 }
 }
