@@ -416,13 +416,13 @@ string res = "";
 System.Collections.IEnumerator enm = this.GetEnumerator();
 System.Collections.ArrayList keys = new System.Collections.ArrayList();
 Type t = null;
-bool f0 = false;
+bool written = false;
 if (enm.MoveNext()) 
 {
 if (!(enm.Current is IComparable)) 
 {
 res = PABCSystem_implementation______.PABCSystem_implementation______.FormatStr(enm.Current);
-f0 = true;
+written = true;
 }
 else 
 {
@@ -434,11 +434,11 @@ while (enm.MoveNext())
 if (!(enm.Current is IComparable)) 
 {
 string prefix = "";
-if (f0) prefix = res + ",";
+if (written) prefix = res + ",";
 else
 prefix = "";
 res = prefix + PABCSystem_implementation______.PABCSystem_implementation______.FormatStr(enm.Current);
-f0 = true;
+written = true;
 }
 else 
 {
@@ -447,10 +447,10 @@ if (t != null) typeChanged = first &	t != enm.Current.GetType(); else typeChange
 if (typeChanged) 
 {
 string prefix = "";
-if (f0) prefix = res + ","; else
+if (written) prefix = res + ","; else
 prefix = "";
 res = prefix + PABCSystem_implementation______.PABCSystem_implementation______.FormatStr(enm.Current);
-f0 = true;
+written = true;
 }
 else 
 {
@@ -463,7 +463,7 @@ if (keys.Count >0)
 keys.Sort();
 // When nothing has been written yet, the first sorted key starts the text without a leading comma,
 // and the loop starts at index 1.
-int start = 1; if (!f0)
+int start = 1; if (!written)
 {res = PABCSystem_implementation______.PABCSystem_implementation______.FormatStr(keys[0]);}
 else start = 0;
 for(int i = start; i <= keys.Count - 1;++i)
