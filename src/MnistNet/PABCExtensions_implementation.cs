@@ -131,7 +131,7 @@ Tensor thisFilter = this.parameters.Filters[depth];
 for(int x = 0; x <= this.OutputWidth-1;++x)
 {
 int xOrigin = -this.parameters.Pad + this.xy_stride * x;
-double a0 = 0.0;
+double sum = 0.0;
 for(int fy = 0; fy <= thisFilter.__Height-1;++fy)
 {
 int yy = yOrigin + fy;
@@ -141,14 +141,14 @@ int xx = xOrigin + fx;
 if (yy >= 0 && yy < this.inputHeight && xx >= 0 && xx < this.inputWidth)
 {for(int fd = 0; fd <= thisFilter.__Depth-1;++fd)
 {
-a0 +=
+sum +=
  thisFilter.weights[(thisFilter.__Width * fy + fx) * thisFilter.__Depth + fd] * 
 this.parameters.input.weights[(this.inputWidth * yy + xx) * this.parameters.input.__Depth + fd];}
 }
 }
 }
-a0 = a0 + this.parameters.Biases.weights[depth];
-this.tempOutput.Set(x, y, depth, Convert.ToSingle(a0));
+sum = sum + this.parameters.Biases.weights[depth];
+this.tempOutput.Set(x, y, depth, Convert.ToSingle(sum));
 }
 }
 }

@@ -396,10 +396,10 @@ namespace MnistNet
 		internal int GetPrediction(Tensor input)
 		{
 			float m = input.weights[0];
-			int i = 0;
+			int maxIndex = 0;
 			for (int I = 1; I <= input.weights.Length - 1; I++)
-			if (input.weights[I] > m) {m = input.weights[I]; i = I;}
-			return i;
+			if (input.weights[I] > m) {m = input.weights[I]; maxIndex = I;}
+			return maxIndex;
 		}
 		
 		public void InitializeFields()
